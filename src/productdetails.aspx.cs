@@ -1,0 +1,248 @@
+using System;
+using System.Data.SqlClient;
+using System.Configuration; 
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web;
+using System.Data;
+using DevExpress.Web;
+using DevExpress.Web.Data;
+using DevExpress.Web.ASPxGridView;
+public partial class management_isin_productdetails : System.Web.UI.Page,System.Web.SessionState.IRequiresSessionState
+{
+    private string InternalId;
+    const string STR_Constant = "\x027";
+    protected void Page_PreInit(object sender, EventArgs e)
+    {
+        if (!IsPostBack)
+        {
+            string URL = HttpContext.Current.Request.Url.ToString();
+            oDBEngine.Call_CheckPageaccessebility(URL);
+        }
+    }
+   
+    DBEngine oDBEngine = new DBEngine(System.Configuration.ConfigurationSettings.AppSettings["DBConnectionDefault"]);
+    private static string SqlEscape(object value)
+    {
+        return System.Convert.ToString(value).Replace("'", "''");
+    }
+    protected void Page_Load(object sender, EventArgs e)
+    {
+        // Check Session
+        if (HttpContext.Current.Session["userid"] == null)
+        {
+            Page.ClientScript.RegisterStartupScript(GetType(), "SighOff", "<script>SignOff();</script>");
+        }
+        Page.ClientScript.RegisterStartupScript(GetType(), "heightL", "<script>height();</script>"); 
+        //End
+        if (!IsPostBack)
+        {
+            binddata();
+            
+        }
+    }
+    private void binddata()
+    {
+        ISINDataSource.SelectCommand = "SELECT ISIN_Id,isin_productid,isin_productseriesid,isin_number, isin_existencefrom ,isin_existenceuntil, cast(isin_facevalue as numeric(28,2)) as isin_facevalue,cast(isin_paidupvalue as numeric(28,2)) as isin_paidupvalue, case when isin_isactive='N' then 'InActive' else 'Active' end as isin_isactive FROM master_isin  WHERE isin_productid='" + SqlEscape(Request.QueryString["productid"].ToString()) + "' and isin_productseriesid='" + SqlEscape(Request.QueryString["seriesid"].ToString()) + "'";
+    }
+    protected void grdisindetails_RowInserting(object sender, DevExpress.Web.Data.ASPxDataInsertingEventArgs e)
+    {
+        this.InternalId = null;
+
+        
+                if (e.NewValues["isin_isactive"].ToString() == "Y")
+                {
+                    if (e.NewValues["isin_existencefrom"] != null)
+                    {
+                        DateTime o = default(DateTime);
+                        string values = "";
+                        string str2 = "";
+                        string ISIN_Id = null;
+                        str2 = "'" + SqlEscape(Request.QueryString["productid"].ToString()) + "','" + SqlEscape(Request.QueryString["seriesid"].ToString()) + "',1";
+                        if (e.NewValues["isin_number"] != null)
+                        {
+                            str2 = str2 + ",'" + SqlEscape(e.NewValues["isin_number"].ToString()) + STR_Constant;
+
+                        }
+                        else
+                        {
+                            str2 = str2 + ",'" + values + STR_Constant;
+                        }
+                        if (e.NewValues["isin_existencefrom"] != null)
+                        {
+                            str2 = str2 + ",'" + SqlEscape(e.NewValues["isin_existencefrom"].ToString().Trim()) + STR_Constant;
+                            o = System.Convert.ToDateTime(e.NewValues["isin_existencefrom"].ToString());
+                            DateTime time = o.AddDays(-1.0);
+                            o = System.Convert.ToDateTime(time.ToShortDateString());
+                        }
+                        else
+                        {
+                            str2 = str2 + ",null";
+                        }
+                        if (e.NewValues["isin_existenceuntil"] != null)
+                        {
+                            str2 = str2 + ",'" + SqlEscape(e.NewValues["isin_existenceuntil"].ToString()) + STR_Constant;
+                        }
+                        else
+                        {
+                            str2 = str2 + ",null";
+                        }
+                        if (e.NewValues["isin_facevalue"] != null)
+                        {
+                            str2 = str2 + ",'" + SqlEscape(e.NewValues["isin_facevalue"].ToString()) + STR_Constant;
+                        }
+                        else
+                        {
+                            str2 = str2 + ",'0'";
+                        }
+                        if (e.NewValues["isin_paidupvalue"] != null)
+                        {
+                            str2 = str2 + ",'" + SqlEscape(e.NewValues["isin_paidupvalue"].ToString()) + STR_Constant;
+                        }
+                        else
+                        {
+                            str2 = str2 + ",'0'";
+                        }
+                        if (e.NewValues["isin_isactive"] != null)
+                        {
+                            str2 = str2 + ",'" + SqlEscape(e.NewValues["isin_isactive"].ToString()) + STR_Constant;
+                        }
+                        else
+                        {
+                            str2 = str2 + ",'" + values + STR_Constant;
+                        }
+                        DataTable dt = new DataTable();
+                        dt = oDBEngine.GetDataTable("master_isin", "top 1 ISIN_Id", "  isin_productid='" + SqlEscape(Request.QueryString["productid"].ToString()) + "'  and isin_productseriesid='" + SqlEscape(Request.QueryString["seriesid"].ToString()) + "'", "ISIN_Id desc");
+                        if (dt.Rows.Count > 0)
+                        {
+                            ISIN_Id = dt.Rows[0]["ISIN_Id"].ToString();
+                            oDBEngine.SetFieldValue("master_isin", "isin_isactive='N',isin_existenceuntil='" + System.Convert.ToDateTime(o) + "'", "isin_productid='" + SqlEscape(Request.QueryString["productid"].ToString()) + "' and isin_productseriesid='" + SqlEscape(Request.QueryString["seriesid"].ToString()) + "' and ISIN_Id='" + ISIN_Id + "'");
+                        }
+                        oDBEngine.InsurtFieldValue("master_isin", "isin_productid,isin_productseriesid,isin_currencyid,isin_number,isin_existencefrom,isin_existenceuntil,isin_facevalue,isin_paidupvalue,isin_isactive", (str2));
+                        ((System.ComponentModel.CancelEventArgs)e).Cancel = true;
+                        this.grdisindetails.CancelEdit();
+                        this.binddata();
+                    }
+                    else
+                    {
+                        this.InternalId = "1";
+                        ((System.ComponentModel.CancelEventArgs)e).Cancel = true;
+                        this.grdisindetails.CancelEdit();
+                        this.binddata();
+                    }
+
+                }
+                else
+                {
+                    this.InternalId = "2";
+                    ((System.ComponentModel.CancelEventArgs)e).Cancel = true;
+                    this.grdisindetails.CancelEdit();
+                    this.binddata();
+                }
+
+
+    }
+    protected void grdisindetails_RowUpdating(object sender, DevExpress.Web.Data.ASPxDataUpdatingEventArgs e)
+    {
+        this.InternalId = null;
+
+        if (e.NewValues["isin_existencefrom"] != null)
+        {
+            DateTime o;
+            string str2 = "isin_productid='" + SqlEscape(Request.QueryString["productid"].ToString()) + "',isin_productseriesid='" + SqlEscape(Request.QueryString["seriesid"].ToString()) + "'";
+            if (e.NewValues["isin_number"] != null)
+            {
+                str2 = str2 + ",isin_number='" + SqlEscape(e.NewValues["isin_number"].ToString()) + STR_Constant;
+
+            }
+            else
+            {
+                str2 = str2 + ",isin_number=null" ;
+            }
+            if (e.NewValues["isin_existencefrom"] != null)
+            {
+                str2 = str2 + ",isin_existencefrom='" + SqlEscape(e.NewValues["isin_existencefrom"].ToString()) + STR_Constant;
+                o = System.Convert.ToDateTime(e.NewValues["isin_existencefrom"].ToString());
+                DateTime time = o.AddDays(-1.0);
+                o = System.Convert.ToDateTime(time.ToShortDateString());
+            }
+            else
+            {
+                str2 = str2 + ",isin_existencefrom=null";
+            }
+            if (e.NewValues["isin_existenceuntil"] != null)
+            {
+                str2 = str2 + ",isin_existenceuntil='" + SqlEscape(e.NewValues["isin_existenceuntil"].ToString().Trim()) + STR_Constant;
+            }
+            else
+            {
+                str2 = str2 + ",isin_existenceuntil=null";
+            }
+            if (e.NewValues["isin_facevalue"] != null)
+            {
+                str2 = str2 + ",isin_facevalue='" + SqlEscape(e.NewValues["isin_facevalue"].ToString()) + STR_Constant;
+            }
+            else
+            {
+                str2 = str2 + ",isin_facevalue=0";
+            }
+            if (e.NewValues["isin_paidupvalue"] != null)
+            {
+                str2 = str2 + ",isin_paidupvalue='" + SqlEscape(e.NewValues["isin_paidupvalue"].ToString()) + STR_Constant;
+            }
+            else
+            {
+                str2 = str2 + ",isin_paidupvalue='0'";
+            }
+            DataTable dt = new DataTable();
+            dt = oDBEngine.GetDataTable("master_isin", "ISIN_Number,isin_existenceuntil,ISIN_ISActive", "  isin_productid='" + SqlEscape(Request.QueryString["productid"].ToString()) + "' and isin_productseriesid='" + SqlEscape(Request.QueryString["seriesid"].ToString()) + "'", "ISIN_Id desc");
+            if (dt.Rows.Count > 0)
+            {
+                DataRow[] drow  = null;
+                drow = dt.Select("ISIN_ISActive='N'");
+                
+                if (dt.Rows.Count == drow.GetLength(0) || e.NewValues["isin_isactive"].ToString()=="N")
+                {
+                      if (e.NewValues["isin_isactive"] != null)
+                      {
+                          str2 = str2 + ",isin_isactive='" + SqlEscape(e.NewValues["isin_isactive"].ToString()) + STR_Constant;
+                      }
+                      else 
+                      {
+                          str2 = str2 + ",isin_isactive=null";
+                      }
+                }
+                
+                oDBEngine.SetFieldValue("master_isin", str2, "isin_productid='" + SqlEscape(Request.QueryString["productid"].ToString()) + "' and isin_productseriesid='" + SqlEscape(Request.QueryString["seriesid"].ToString()) + "' and ISIN_Number='" + SqlEscape(e.NewValues["isin_number"].ToString()) + "' and ISin_isActive=Case When '" + SqlEscape(e.NewValues["isin_isactive"]) + "'='Y' then 'N' Else 'Y' End");
+                ((System.ComponentModel.CancelEventArgs)e).Cancel = true;
+            }
+
+            this.grdisindetails.CancelEdit();
+            this.binddata();
+        }
+        else
+        {
+            this.InternalId = "1";
+            ((System.ComponentModel.CancelEventArgs)e).Cancel = true;
+            this.grdisindetails.CancelEdit();
+            this.binddata();
+        }
+
+
+    }
+    protected void grdisindetails_CustomJSProperties(object sender, DevExpress.Web.ASPxGridView.ASPxGridViewClientJSPropertiesEventArgs e)
+    {
+        if (InternalId == null)
+            e.Properties["cpInsertError"] = "3";
+        else if (this.InternalId == "1")
+        {
+            e.Properties["cpInsertError"] = "From Date Can't Be Blank";
+        }
+        else
+        {
+            e.Properties["cpInsertError"] = "You Cant Update INActive ISIN";
+        }
+
+
+    }
+}
