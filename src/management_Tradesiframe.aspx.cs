@@ -8,12 +8,10 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.IO;
-using Microsoft.ApplicationBlocks.Data;
 using System.Text;
 using System.Data;
 using System.Data.SqlClient;
 using ExportCSV.Classes;
-using EntityLayer.CommonELS;
 public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.SessionState.IRequiresSessionState
 {
     #region Variables
