@@ -44,10 +44,10 @@
         </div>
         <script type="text/javascript">
             if (GvDateDtl.cpDivShowHide == 'T') document.getElementById('divDates').style.display = '';
-            var status = GvDateDtl.cpShowUpdateDeleteStatus;
-            if (status == 'U') alert('Converted To Local Currency Successfully.');
-            else if (status == 'D') alert('Conversion Deleted Successfully.');
-            else if (status == 'E') alert('Error: Nothing Converted.');
+            var convertStatus = GvDateDtl.cpShowUpdateDeleteStatus;
+            if (convertStatus == 'U') alert('Converted To Local Currency Successfully.');
+            else if (convertStatus == 'D') alert('Conversion Deleted Successfully.');
+            else if (convertStatus == 'E') alert('Error: Nothing Converted.');
         </script>
     </form>
 </body>

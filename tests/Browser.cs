@@ -10,7 +10,7 @@ class Browser
     public static readonly string Url = Environment.GetEnvironmentVariable("BACKOFFICE_URL") ?? "http://127.0.0.1:8080/";
     readonly HttpClient http = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() }) { BaseAddress = new Uri(Url) };
     string page;
-    public string Html { get; private set; }
+    public string Html { get; set; }
 
     public async Task<string> Get(string url)
     {
@@ -61,7 +61,7 @@ class Browser
     {
         var response = await http.PostAsync(page, content);
         Html = await response.Content.ReadAsStringAsync();
-        Assert.True(response.IsSuccessStatusCode, Html);
+        Assert.True(response.IsSuccessStatusCode, WebUtility.HtmlDecode(Regex.Match(Html, "exceptionMessage\">(.*?)</h2>", RegexOptions.Singleline).Groups[1].Value));
         return Html;
     }
 

@@ -147,7 +147,7 @@ class TdsSession(TcpClient client, string pgConnection)
         {
             var (parameter, output, value) = r.Parameter();
             if (output) { outputs.Add(parameter); continue; }
-            inputs.Add("\"" + parameter.ToLowerInvariant() + "\" => $" + (inputs.Count + 1));
+            inputs.Add("\"" + parameter.TrimStart('@').ToLowerInvariant() + "\" => $" + (inputs.Count + 1));
             cmd.Parameters.Add(Unknown(value));
         }
         cmd.CommandText = "select * from \"" + Regex.Replace(name, @"[\[\]]|^dbo\.", "").ToLowerInvariant() + "\"(" + string.Join(", ", inputs) + ")";
@@ -203,6 +203,7 @@ static class Dialect
             s = Regex.Replace(s, @"\bdbo\.", "", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bselect\s+top\s+(\d+)\s", m => { limit = m.Groups[1].Value; return "select "; }, RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bconvert\s*\(\s*varchar\s*,\s*([^,()]+?)\s*,\s*106\s*\)", "to_char($1, 'DD Mon YYYY')", RegexOptions.IgnoreCase);
+            s = Regex.Replace(s, @"\)\s+(?!(?:end|desc|asc|from|as|and|or|then|else)\b)(\w+)(?=\s*(?:,|$|from\b))", ") as $1", RegexOptions.IgnoreCase);
             if (parameters != null)
                 s = Regex.Replace(s, @"@\w+", m => parameters.FindIndex(p => p.Equals(m.Value, StringComparison.OrdinalIgnoreCase)) is int n and >= 0 ? "$" + (n + 1) : m.Value);
             parts[i] = s;
