@@ -87,7 +87,12 @@ public class DBEngine
             cmd.Parameters.AddWithValue("@page", page);
             con.Open();
             if (Convert.ToInt32(cmd.ExecuteScalar()) == 0)
-                throw new HttpException(403, "You are not authorised to open " + page + ".");
+            {
+                HttpResponse response = HttpContext.Current.Response;
+                response.StatusCode = 403;
+                response.Write("You are not authorised to open " + page + ".");
+                response.End();
+            }
         }
     }
 

@@ -42,7 +42,7 @@ public partial class management_FXCMRatePopup : System.Web.UI.Page
 
     }
 
-    protected void Page_preinit(object sender, EventArgs e)
+    protected void Page_PreInit(object sender, EventArgs e)
     {
         Gm.PageInitializer(GenericMethod.WhichCall.Insert, new string[] { "null" });
     }

@@ -23,6 +23,7 @@
 </head>
 <body>
     <form id="form1" runat="server">
+        <asp:ScriptManager ID="ScriptManager1" runat="server" EnablePartialRendering="false" />
         <input type="button" value="Add New" onclick="AddNew()" />
         <input type="button" value="Show Filter" onclick="grdExchDetails.PerformCallback('s')" />
         <input type="button" value="All Records" onclick="grdExchDetails.PerformCallback('All')" />
