@@ -45,13 +45,13 @@ public static class SQLProcedures
         return ds;
     }
 
-    // Type codes: V varchar, I int, D datetime, C char, DE decimal (empty as null).
+    // Type codes: V varchar, I int, D date and time, C char, DE decimal (empty as null).
     private static SqlDbType ParameterType(string Type)
     {
         switch (Type)
         {
             case "I": return SqlDbType.Int;
-            case "D": return SqlDbType.DateTime;
+            case "D": return SqlDbType.DateTime2;
             case "C": return SqlDbType.Char;
             case "DE": return SqlDbType.Decimal;
             default: return SqlDbType.VarChar;

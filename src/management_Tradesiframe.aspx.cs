@@ -198,6 +198,8 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
             importstatus.Text += "Some ProductIds Are Missing.<br>";
             importstatus.Text += "Please import the Latest BSE-FO ContractMaster File <br>";
             importstatus.Text += "before running trade-processing routine<br>";
+            lblYesNo.Text = "Create the missing products from the trades and link them?";
+            trYesNo.Style.Remove("display");
         }
         if (ds.Tables[1].Rows.Count > 0)
         {
