@@ -53,7 +53,7 @@ public partial class management_Fo_ExchProductsDetails : System.Web.UI.Page, Sys
             this.ViewState["DatasetP"] = Ds.Tables[1];
             GridBind();
         }
-        System.Web.UI.ScriptManager.RegisterStartupScript(this, this.GetType(), "JSct1", "selecttion()", true);
+        System.Web.UI.ScriptManager.RegisterStartupScript(this, this.GetType(), "JSct1", "selecttion();", true);
     }
     protected void GridBind()
     {
