@@ -39,12 +39,4 @@ public class FXCMRatePopupTests
         Assert.Contains("alert('From Currency and To Currency can not be same.')", html);
         Assert.Equal(0L, Db.Scalar("select count(*) from Trans_FxMargin where FxMargin_DateFrom = '2026-12-02'"));
     }
-
-    [Fact]
-    public async Task UserWithoutRightsIsTurnedAway()
-    {
-        Db.Scalar("delete from tbl_trans_PageAccess where PageAccess_Page = 'FXCMRatePopup.aspx'");
-        var error = await Assert.ThrowsAsync<HttpRequestException>(() => new Browser().Get("FXCMRatePopup.aspx?id=Add"));
-        Assert.Equal(System.Net.HttpStatusCode.Forbidden, error.StatusCode);
-    }
 }

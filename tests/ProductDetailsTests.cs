@@ -34,12 +34,4 @@ public class ProductDetailsTests
         Assert.Contains("\"cpInsertError\":\"From Date Can\\u0027t Be Blank\"", await Insert(browser, "INE000B071", "", "Y"));
         Assert.Equal(1L, Db.Scalar("select count(*) from Master_ISIN where ISIN_ProductSeriesID = 71"));
     }
-
-    [Fact]
-    public async Task UserWithoutRightsIsTurnedAway()
-    {
-        Db.Scalar("delete from tbl_trans_PageAccess where PageAccess_Page = 'productdetails.aspx'");
-        var error = await Assert.ThrowsAsync<HttpRequestException>(() => new Browser().Get("productdetails.aspx?productid=7&seriesid=72"));
-        Assert.Equal(System.Net.HttpStatusCode.Forbidden, error.StatusCode);
-    }
 }

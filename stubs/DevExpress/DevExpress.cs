@@ -352,22 +352,28 @@ namespace DevExpress.Web.ASPxGridView
             return "<a href=\"javascript:void(0)\" onclick=\"" + HttpUtility.HtmlAttributeEncode(ClientID + "." + call) + "\">" + text + "</a>";
         }
 
-        void RenderEditRow(HtmlTextWriter writer, DataRow row)
+        // A row of text inputs named UniqueID$prefix$FieldName: the filter row ("f") or the edit row ("e").
+        void RenderInputRow(HtmlTextWriter writer, string prefix, Func<string, object> value, string command, string onchange)
         {
-            writer.Write("<tr class=\"dxgvEditingRow\">");
+            writer.Write("<tr class=\"" + (prefix == "f" ? "dxgvFilterRow" : "dxgvEditingRow") + "\">");
             foreach (GridViewColumn column in columns)
             {
                 if (!column.Visible) continue;
                 GridViewDataColumn data = column as GridViewDataColumn;
                 writer.Write("<td>");
                 if (column is GridViewCommandColumn)
-                    writer.Write(Link("UpdateEdit()", "Update") + " " + Link("CancelEdit()", "Cancel"));
+                    writer.Write(command);
                 else if (data != null && !string.IsNullOrEmpty(data.FieldName))
-                    writer.Write("<input type=\"text\" name=\"" + UniqueID + "$e$" + data.FieldName + "\" value=\""
-                        + HttpUtility.HtmlAttributeEncode(row == null ? string.Empty : Format(row[data.FieldName])) + "\" />");
+                    writer.Write("<input type=\"text\" name=\"" + UniqueID + "$" + prefix + "$" + data.FieldName + "\" value=\""
+                        + HttpUtility.HtmlAttributeEncode(Format(value(data.FieldName))) + "\"" + onchange + " />");
                 writer.Write("</td>");
             }
             writer.Write("</tr>");
+        }
+
+        void RenderEditRow(HtmlTextWriter writer, DataRow row)
+        {
+            RenderInputRow(writer, "e", field => row == null ? null : row[field], Link("UpdateEdit()", "Update") + " " + Link("CancelEdit()", "Cancel"), string.Empty);
         }
 
         protected override void Render(HtmlTextWriter writer)
@@ -379,20 +385,7 @@ namespace DevExpress.Web.ASPxGridView
                     writer.Write("<th>" + (column is GridViewCommandColumn ? Link("AddNewRow()", "New") : HttpUtility.HtmlEncode(column.Caption)) + "</th>");
             writer.Write("</tr>");
             if (settings.ShowFilterRow)
-            {
-                writer.Write("<tr class=\"dxgvFilterRow\">");
-                foreach (GridViewColumn column in columns)
-                {
-                    if (!column.Visible) continue;
-                    GridViewDataColumn data = column as GridViewDataColumn;
-                    writer.Write("<td>");
-                    if (data != null && !string.IsNullOrEmpty(data.FieldName))
-                        writer.Write("<input type=\"text\" name=\"" + UniqueID + "$f$" + data.FieldName + "\" value=\""
-                            + HttpUtility.HtmlAttributeEncode(Page.Request.Form[UniqueID + "$f$" + data.FieldName]) + "\" onchange=\"" + ClientID + ".ApplyFilter()\" />");
-                    writer.Write("</td>");
-                }
-                writer.Write("</tr>");
-            }
+                RenderInputRow(writer, "f", field => Page.Request.Form[UniqueID + "$f$" + field], string.Empty, " onchange=\"" + ClientID + ".ApplyFilter()\"");
             if (EditIndex == NewRow) RenderEditRow(writer, null);
             if (rows != null)
             {
