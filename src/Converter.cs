@@ -7,7 +7,7 @@ public class Converter
     // The .NET format string of the back office's date boxes.
     public string GetDateFormat(string Type)
     {
-        return Type == "Time" ? "HH:mm" : Type == "DateTime" ? "dd-MM-yyyy HH:mm" : "dd-MM-yyyy";
+        return "dd-MM-yyyy";
     }
 
     // Two decimals, or four where the value has more than two.

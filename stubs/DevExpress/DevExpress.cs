@@ -195,7 +195,6 @@ namespace DevExpress.Web.ASPxGridView
         public object DataItem { get; set; }
         public int DataItemIndex { get; set; }
         public int DisplayIndex { get { return DataItemIndex; } }
-        public int VisibleIndex { get { return DataItemIndex; } }
     }
 
     [ParseChildren(true), PersistChildren(false)]
