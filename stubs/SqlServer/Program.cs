@@ -385,7 +385,7 @@ class Tokens
         column.Write(w, value);
     }
 
-    public List<object[]> ResultSet(NpgsqlDataReader reader, byte doneToken, List<int> only = null, Action<object[]> each = null)
+    public void ResultSet(NpgsqlDataReader reader, byte doneToken, List<int> only = null, Action<object[]> each = null)
     {
         only ??= Enumerable.Range(0, reader.FieldCount).ToList();
         var rows = new List<object[]>();
@@ -397,7 +397,7 @@ class Tokens
             rows.Add(row);
             each?.Invoke(row);
         }
-        if (only.Count == 0) return rows;
+        if (only.Count == 0) return;
         var columns = only.Select(i => new Column(reader.GetFieldType(i),
             rows.Select(r => r[i] is decimal d ? d.Scale : 0).DefaultIfEmpty(0).Max())).ToList();
         w.Write((byte)0x81);
@@ -413,7 +413,6 @@ class Tokens
             for (int c = 0; c < only.Count; c++) columns[c].Write(w, row[only[c]]);
         }
         Done(doneToken, 0x11, 0xC1, rows.Count);
-        return rows;
     }
 
     // One column's TDS type: INTN, FLTN, BITN, DECIMALN, DATETIMN or NVARCHAR(MAX).
