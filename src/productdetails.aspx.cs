@@ -50,7 +50,7 @@ public partial class management_isin_productdetails : System.Web.UI.Page,System.
         this.InternalId = null;
 
         
-                if (e.NewValues["isin_isactive"].ToString() == "Y")
+                if (System.Convert.ToString(e.NewValues["isin_isactive"]) == "Y")
                 {
                     if (e.NewValues["isin_existencefrom"] != null)
                     {
@@ -201,7 +201,7 @@ public partial class management_isin_productdetails : System.Web.UI.Page,System.
                 DataRow[] drow  = null;
                 drow = dt.Select("ISIN_ISActive='N'");
                 
-                if (dt.Rows.Count == drow.GetLength(0) || e.NewValues["isin_isactive"].ToString()=="N")
+                if (dt.Rows.Count == drow.GetLength(0) || System.Convert.ToString(e.NewValues["isin_isactive"])=="N")
                 {
                       if (e.NewValues["isin_isactive"] != null)
                       {
@@ -213,7 +213,7 @@ public partial class management_isin_productdetails : System.Web.UI.Page,System.
                       }
                 }
                 
-                oDBEngine.SetFieldValue("master_isin", str2, "isin_productid='" + SqlEscape(Request.QueryString["productid"].ToString()) + "' and isin_productseriesid='" + SqlEscape(Request.QueryString["seriesid"].ToString()) + "' and ISIN_Number='" + SqlEscape(e.NewValues["isin_number"].ToString()) + "' and ISin_isActive=Case When '" + SqlEscape(e.NewValues["isin_isactive"]) + "'='Y' then 'N' Else 'Y' End");
+                oDBEngine.SetFieldValue("master_isin", str2, "isin_productid='" + SqlEscape(Request.QueryString["productid"].ToString()) + "' and isin_productseriesid='" + SqlEscape(Request.QueryString["seriesid"].ToString()) + "' and ISIN_Id='" + SqlEscape(e.Keys["ISIN_Id"]) + "'");
                 ((System.ComponentModel.CancelEventArgs)e).Cancel = true;
             }
 

@@ -32,6 +32,20 @@ public class ProductDetailsTests
         Assert.Contains("\"cpInsertError\":\"You Cant Update INActive ISIN\"", await Insert(browser, "INE000B071", "2026-12-01", "N"));
         await browser.Callback("grdisindetails", "NEW");
         Assert.Contains("\"cpInsertError\":\"From Date Can\\u0027t Be Blank\"", await Insert(browser, "INE000B071", "", "Y"));
+        await browser.Callback("grdisindetails", "NEW");
+        Assert.Contains("\"cpInsertError\":\"You Cant Update INActive ISIN\"", await Insert(browser, "INE000B071", "2026-12-01", ""));
         Assert.Equal(1L, Db.Scalar("select count(*) from Master_ISIN where ISIN_ProductSeriesID = 71"));
+    }
+
+    [Fact]
+    public async Task EditingAnIsinUpdatesThatRow()
+    {
+        var browser = await Open(72);
+        await browser.Callback("grdisindetails", "EDIT:0");
+        Assert.Contains("<td>INE000A072</td><td>2026-01-01</td><td></td><td>20.00</td><td>10.00</td><td>Active</td>",
+            await browser.Callback("grdisindetails", "UPDATE", ("grdisindetails$e$isin_facevalue", "20"), ("grdisindetails$e$isin_isactive", "Y")));
+        await browser.Callback("grdisindetails", "EDIT:0");
+        Assert.Contains("<td></td><td>2026-01-01</td><td></td><td>30.00</td><td>10.00</td><td>Active</td>",
+            await browser.Callback("grdisindetails", "UPDATE", ("grdisindetails$e$isin_number", ""), ("grdisindetails$e$isin_facevalue", "30"), ("grdisindetails$e$isin_isactive", "")));
     }
 }
