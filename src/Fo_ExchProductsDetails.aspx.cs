@@ -153,7 +153,7 @@ public partial class management_Fo_ExchProductsDetails : System.Web.UI.Page, Sys
 
         }
 
-        else if (strSplitCommand[0] == "SaveNew")
+        else if (strSplitCommand[0] == "SaveNew" && FDP.Rows.Count > 0)
         {
             string strprice = "";
             if (txtStrikePrice.Text.Trim() == "")
@@ -190,7 +190,7 @@ public partial class management_Fo_ExchProductsDetails : System.Web.UI.Page, Sys
                     string[,] TickerDTnew = oDBEngine.GetFieldValue("Master_Equity", "Equity_TickerCode", "Equity_ExchSegmentID=" + msltrd.Rows[0]["Equity_ExchSegmentID"].ToString() + " and Equity_TickerCode='" + SqlEscape(txtTickerCode.Text.Trim()) + "'",1);
                     if(TickerDTnew[0,0]=="n")
                     {
-                        oDBEngine.InsurtFieldValue("Master_Equity ", "Equity_ProductID,Equity_ExchSegmentID,Equity_EffectUntil,Equity_TickerSymbol,Equity_FOIdentifier,Equity_Series,Equity_StrikePrice,Equity_TradingLot,Equity_TradingUOM,Equity_DeliveryUOM,Equity_QuoteCurrencyID,Equity_PriceUnits,Equity_PriceUOM,Equity_PriceTick,Equity_TickerCode", "'" + SqlEscape(ProductID) + "'," + msltrd.Rows[0]["Equity_ExchSegmentID"].ToString() + ",'" + txtExpDate.Value + "','" + SqlEscape(txtTickerSysmbol.Text.Trim()) + "','" + FDP.Rows[0]["FOIdentifier"].ToString() + "','" + FDP.Rows[0]["Series"].ToString() + "','" + SqlEscape(txtStrikePrice.Text.ToString()) + "','" + SqlEscape(tradlot) + "','Number','Number','1','1','Number','0.05','" + SqlEscape(txtTickerCode.Text.Trim()) + "'");
+                        oDBEngine.InsurtFieldValue("Master_Equity ", "Equity_ProductID,Equity_ExchSegmentID,Equity_EffectUntil,Equity_TickerSymbol,Equity_FOIdentifier,Equity_Series,Equity_StrikePrice,Equity_TradingLot,Equity_TradingUOM,Equity_DeliveryUOM,Equity_QuoteCurrencyID,Equity_PriceUnits,Equity_PriceUOM,Equity_PriceTick,Equity_TickerCode", "'" + SqlEscape(ProductID) + "'," + msltrd.Rows[0]["Equity_ExchSegmentID"].ToString() + ",'" + txtExpDate.Value + "','" + SqlEscape(txtTickerSysmbol.Text.Trim()) + "','" + FDP.Rows[0]["FOIdentifier"].ToString() + "','" + FDP.Rows[0]["Series"].ToString() + "','" + SqlEscape(strprice) + "','" + SqlEscape(tradlot) + "','Number','Number','1','1','Number','0.05','" + SqlEscape(txtTickerCode.Text.Trim()) + "'");
                         lblErrMsg.Text = "";
                         this.Procedure();
                         DataEx = "N";

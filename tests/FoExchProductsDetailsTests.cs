@@ -46,4 +46,12 @@ public class FoExchProductsDetailsTests
         Assert.Contains("\"cpfast\":\"Y\"", html);
         Assert.Equal(1L, Db.Scalar("select count(*) from Master_Equity where Equity_ProductID = $1", product));
     }
+
+    [Fact]
+    public async Task ABlankStrikePriceSavesAsZero()
+    {
+        var (browser, product) = await Open("OPTION", "T300");
+        await browser.Callback("ASPxCallbackPanel1", "CB:SaveNew", ("txtExpDate", "29-12-2026"), ("txtStrikePrice", ""), ("txtTickerSysmbol", "USDINR"), ("txtTickerCode", "T301"));
+        Assert.Equal(0m, Db.Scalar("select Equity_StrikePrice from Master_Equity where Equity_ProductID = $1 and Equity_TickerCode = 'T301'", product));
+    }
 }
