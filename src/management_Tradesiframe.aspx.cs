@@ -424,9 +424,9 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
                 SQLProcedures.SelectProcedureArr("Import_BSECDXSCRIPT", InputName, InputType, InputValue);
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                importstatus.Text += ex.Message + "<br>";
 
             }
 
@@ -435,8 +435,9 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
     }
     protected void btnYes_Click(object sender, EventArgs e)
     {
+        importstatus.Text = "";
         ImportBSEScrip();
-        importstatus.Text = "Data Updated Successfully";
+        importstatus.Text = importstatus.Text == "" ? "Data Updated Successfully" : importstatus.Text + "Error importing. Please try again";
         lblYesNo.Text = "";
         trYesNo.Style["display"] = "none";
     }

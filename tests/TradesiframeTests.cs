@@ -41,4 +41,13 @@ public class TradesiframeTests
         Assert.Contains("Trades up to 31 Mar 2020 are locked. Nothing imported.", browser.Html);
         Assert.Equal(0L, Db.Scalar("select count(*) from Trans_ExchangeTrades where ExchangeTrades_TradeDate = '2020-03-02'"));
     }
+
+    [Fact]
+    public async Task AProductThatCannotBeMadeIsReported()
+    {
+        var browser = await Upload("2026-12-11,2026235,N,CL1,TM1,TK3,GBPINR,FUTCUR,,XX,0,B,1,100\n");
+        string html = await browser.Post(("btnYes", "Yes"));
+        Assert.DoesNotContain("Data Updated Successfully", html);
+        Assert.Contains("Error importing.", html);
+    }
 }
