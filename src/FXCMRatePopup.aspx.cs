@@ -134,14 +134,12 @@ public partial class management_FXCMRatePopup : System.Web.UI.Page
             if (id == "Add")
             {
                 #region Script Registration
-                string s = id;
-                string Csname1 = "";
-                Csname1 = "<script language='javascript'>window.opener.PopulateGrid('" + JsStringEncode(s) + "');window.close();</script>";
+                string Csname1 = "<script language='javascript'>window.opener.PopulateGrid('" + JsStringEncode(id) + "');window.close();</script>";
                 ClientScript.RegisterStartupScript(this.GetType(), "JScript", Csname1);
                 #endregion
                 string msg = "";
-                int hjkl = oDBEngine.getCount("Trans_FxMargin", "FxMargin_DateFrom='" + Convert.ToDateTime(DtAddRateDate.Value) + "' and (FxMargin_CurFrom=" + fromValue + " OR FxMargin_CurFrom=" + toValue + ") and (FxMargin_CurTo=" + toValue + " OR FxMargin_CurTo=" + fromValue + ")");
-                if (hjkl > 0)
+                int existingCount = oDBEngine.getCount("Trans_FxMargin", "FxMargin_DateFrom='" + Convert.ToDateTime(DtAddRateDate.Value) + "' and (FxMargin_CurFrom=" + fromValue + " OR FxMargin_CurFrom=" + toValue + ") and (FxMargin_CurTo=" + toValue + " OR FxMargin_CurTo=" + fromValue + ")");
+                if (existingCount > 0)
                 {
                     msg = "alert('This Combination Already Exist. !'); parent.editwin.close();";
                     System.Web.UI.ScriptManager.RegisterStartupScript(this, typeof(System.Web.UI.Page), this.UniqueID, msg, true);
@@ -218,14 +216,12 @@ public partial class management_FXCMRatePopup : System.Web.UI.Page
             else
             {
                 #region Script Registration
-                string s = id;
-                string Csname1 = "";
-                Csname1 = "<script language='javascript'>window.opener.PopulateGrid('" + JsStringEncode(s) + "');window.close();</script>";
+                string Csname1 = "<script language='javascript'>window.opener.PopulateGrid('" + JsStringEncode(id) + "');window.close();</script>";
                 ClientScript.RegisterStartupScript(this.GetType(), "JScript", Csname1);
                 #endregion
                 string msg = "";
-                int hjkl =oDBEngine.getCount("Trans_FxMargin","FxMargin_DateFrom='"+Convert.ToDateTime(DtAddRateDate.Value)+"' and FxMargin_CurFrom="+fromValue+" and FxMargin_CurTo="+toValue);
-                if (hjkl == 0)
+                int existingCount =oDBEngine.getCount("Trans_FxMargin","FxMargin_DateFrom='"+Convert.ToDateTime(DtAddRateDate.Value)+"' and FxMargin_CurFrom="+fromValue+" and FxMargin_CurTo="+toValue);
+                if (existingCount == 0)
                 {
                     msg = "alert('This Combination does not Exist. !'); parent.editwin.close();";
                     System.Web.UI.ScriptManager.RegisterStartupScript(this, typeof(System.Web.UI.Page), this.UniqueID, msg, true);
