@@ -10,8 +10,8 @@ using DevExpress.Web.Data;
 using DevExpress.Web.ASPxGridView;
 public partial class management_isin_productdetails : System.Web.UI.Page,System.Web.SessionState.IRequiresSessionState
 {
-    private string InternalId;
-    const string STR_Constant = "\x027";
+    private string InsertError;
+    const string Quote = "\x027";
     protected void Page_PreInit(object sender, EventArgs e)
     {
         if (!IsPostBack)
@@ -47,86 +47,84 @@ public partial class management_isin_productdetails : System.Web.UI.Page,System.
     }
     protected void grdisindetails_RowInserting(object sender, DevExpress.Web.Data.ASPxDataInsertingEventArgs e)
     {
-        this.InternalId = null;
+        this.InsertError = null;
 
         
                 if (System.Convert.ToString(e.NewValues["isin_isactive"]) == "Y")
                 {
                     if (e.NewValues["isin_existencefrom"] != null)
                     {
-                        DateTime o = default(DateTime);
+                        DateTime dayBefore = default(DateTime);
                         string values = "";
-                        string str2 = "";
+                        string insertValues = "";
                         string ISIN_Id = null;
-                        str2 = "'" + SqlEscape(Request.QueryString["productid"].ToString()) + "','" + SqlEscape(Request.QueryString["seriesid"].ToString()) + "',1";
+                        insertValues = "'" + SqlEscape(Request.QueryString["productid"].ToString()) + "','" + SqlEscape(Request.QueryString["seriesid"].ToString()) + "',1";
                         if (e.NewValues["isin_number"] != null)
                         {
-                            str2 = str2 + ",'" + SqlEscape(e.NewValues["isin_number"].ToString()) + STR_Constant;
+                            insertValues = insertValues + ",'" + SqlEscape(e.NewValues["isin_number"].ToString()) + Quote;
 
                         }
                         else
                         {
-                            str2 = str2 + ",'" + values + STR_Constant;
+                            insertValues = insertValues + ",'" + values + Quote;
                         }
                         if (e.NewValues["isin_existencefrom"] != null)
                         {
-                            str2 = str2 + ",'" + SqlEscape(e.NewValues["isin_existencefrom"].ToString().Trim()) + STR_Constant;
-                            o = System.Convert.ToDateTime(e.NewValues["isin_existencefrom"].ToString());
-                            DateTime time = o.AddDays(-1.0);
-                            o = System.Convert.ToDateTime(time.ToShortDateString());
+                            insertValues = insertValues + ",'" + SqlEscape(e.NewValues["isin_existencefrom"].ToString().Trim()) + Quote;
+                            dayBefore = System.Convert.ToDateTime(e.NewValues["isin_existencefrom"].ToString());
+                            dayBefore = System.Convert.ToDateTime(dayBefore.AddDays(-1.0).ToShortDateString());
                         }
                         else
                         {
-                            str2 = str2 + ",null";
+                            insertValues = insertValues + ",null";
                         }
                         if (e.NewValues["isin_existenceuntil"] != null)
                         {
-                            str2 = str2 + ",'" + SqlEscape(e.NewValues["isin_existenceuntil"].ToString()) + STR_Constant;
+                            insertValues = insertValues + ",'" + SqlEscape(e.NewValues["isin_existenceuntil"].ToString()) + Quote;
                         }
                         else
                         {
-                            str2 = str2 + ",null";
+                            insertValues = insertValues + ",null";
                         }
                         if (e.NewValues["isin_facevalue"] != null)
                         {
-                            str2 = str2 + ",'" + SqlEscape(e.NewValues["isin_facevalue"].ToString()) + STR_Constant;
+                            insertValues = insertValues + ",'" + SqlEscape(e.NewValues["isin_facevalue"].ToString()) + Quote;
                         }
                         else
                         {
-                            str2 = str2 + ",'0'";
+                            insertValues = insertValues + ",'0'";
                         }
                         if (e.NewValues["isin_paidupvalue"] != null)
                         {
-                            str2 = str2 + ",'" + SqlEscape(e.NewValues["isin_paidupvalue"].ToString()) + STR_Constant;
+                            insertValues = insertValues + ",'" + SqlEscape(e.NewValues["isin_paidupvalue"].ToString()) + Quote;
                         }
                         else
                         {
-                            str2 = str2 + ",'0'";
+                            insertValues = insertValues + ",'0'";
                         }
                         if (e.NewValues["isin_isactive"] != null)
                         {
-                            str2 = str2 + ",'" + SqlEscape(e.NewValues["isin_isactive"].ToString()) + STR_Constant;
+                            insertValues = insertValues + ",'" + SqlEscape(e.NewValues["isin_isactive"].ToString()) + Quote;
                         }
                         else
                         {
-                            str2 = str2 + ",'" + values + STR_Constant;
+                            insertValues = insertValues + ",'" + values + Quote;
                         }
-                        DataTable dt = new DataTable();
-                        dt = oDBEngine.GetDataTable("master_isin", "top 1 ISIN_Id", "  isin_productid='" + SqlEscape(Request.QueryString["productid"].ToString()) + "'  and isin_productseriesid='" + SqlEscape(Request.QueryString["seriesid"].ToString()) + "'", "ISIN_Id desc");
+                        DataTable dt = oDBEngine.GetDataTable("master_isin", "top 1 ISIN_Id", "  isin_productid='" + SqlEscape(Request.QueryString["productid"].ToString()) + "'  and isin_productseriesid='" + SqlEscape(Request.QueryString["seriesid"].ToString()) + "'", "ISIN_Id desc");
                         if (dt.Rows.Count > 0)
                         {
                             ISIN_Id = dt.Rows[0]["ISIN_Id"].ToString();
-                            oDBEngine.SetFieldValue("master_isin", "isin_isactive='N',isin_existenceuntil='" + System.Convert.ToDateTime(o) + "'", "isin_productid='" + SqlEscape(Request.QueryString["productid"].ToString()) + "' and isin_productseriesid='" + SqlEscape(Request.QueryString["seriesid"].ToString()) + "' and ISIN_Id='" + ISIN_Id + "'");
+                            oDBEngine.SetFieldValue("master_isin", "isin_isactive='N',isin_existenceuntil='" + dayBefore + "'", "isin_productid='" + SqlEscape(Request.QueryString["productid"].ToString()) + "' and isin_productseriesid='" + SqlEscape(Request.QueryString["seriesid"].ToString()) + "' and ISIN_Id='" + ISIN_Id + "'");
                         }
-                        oDBEngine.InsurtFieldValue("master_isin", "isin_productid,isin_productseriesid,isin_currencyid,isin_number,isin_existencefrom,isin_existenceuntil,isin_facevalue,isin_paidupvalue,isin_isactive", (str2));
-                        ((System.ComponentModel.CancelEventArgs)e).Cancel = true;
+                        oDBEngine.InsurtFieldValue("master_isin", "isin_productid,isin_productseriesid,isin_currencyid,isin_number,isin_existencefrom,isin_existenceuntil,isin_facevalue,isin_paidupvalue,isin_isactive", insertValues);
+                        e.Cancel = true;
                         this.grdisindetails.CancelEdit();
                         this.binddata();
                     }
                     else
                     {
-                        this.InternalId = "1";
-                        ((System.ComponentModel.CancelEventArgs)e).Cancel = true;
+                        this.InsertError = "1";
+                        e.Cancel = true;
                         this.grdisindetails.CancelEdit();
                         this.binddata();
                     }
@@ -134,8 +132,8 @@ public partial class management_isin_productdetails : System.Web.UI.Page,System.
                 }
                 else
                 {
-                    this.InternalId = "2";
-                    ((System.ComponentModel.CancelEventArgs)e).Cancel = true;
+                    this.InsertError = "2";
+                    e.Cancel = true;
                     this.grdisindetails.CancelEdit();
                     this.binddata();
                 }
@@ -144,77 +142,74 @@ public partial class management_isin_productdetails : System.Web.UI.Page,System.
     }
     protected void grdisindetails_RowUpdating(object sender, DevExpress.Web.Data.ASPxDataUpdatingEventArgs e)
     {
-        this.InternalId = null;
+        this.InsertError = null;
 
         if (e.NewValues["isin_existencefrom"] != null)
         {
-            DateTime o;
-            string str2 = "isin_productid='" + SqlEscape(Request.QueryString["productid"].ToString()) + "',isin_productseriesid='" + SqlEscape(Request.QueryString["seriesid"].ToString()) + "'";
+            DateTime dayBefore;
+            string setClause = "isin_productid='" + SqlEscape(Request.QueryString["productid"].ToString()) + "',isin_productseriesid='" + SqlEscape(Request.QueryString["seriesid"].ToString()) + "'";
             if (e.NewValues["isin_number"] != null)
             {
-                str2 = str2 + ",isin_number='" + SqlEscape(e.NewValues["isin_number"].ToString()) + STR_Constant;
+                setClause = setClause + ",isin_number='" + SqlEscape(e.NewValues["isin_number"].ToString()) + Quote;
 
             }
             else
             {
-                str2 = str2 + ",isin_number=null" ;
+                setClause = setClause + ",isin_number=null" ;
             }
             if (e.NewValues["isin_existencefrom"] != null)
             {
-                str2 = str2 + ",isin_existencefrom='" + SqlEscape(e.NewValues["isin_existencefrom"].ToString()) + STR_Constant;
-                o = System.Convert.ToDateTime(e.NewValues["isin_existencefrom"].ToString());
-                DateTime time = o.AddDays(-1.0);
-                o = System.Convert.ToDateTime(time.ToShortDateString());
+                setClause = setClause + ",isin_existencefrom='" + SqlEscape(e.NewValues["isin_existencefrom"].ToString()) + Quote;
+                dayBefore = System.Convert.ToDateTime(e.NewValues["isin_existencefrom"].ToString());
+                dayBefore = System.Convert.ToDateTime(dayBefore.AddDays(-1.0).ToShortDateString());
             }
             else
             {
-                str2 = str2 + ",isin_existencefrom=null";
+                setClause = setClause + ",isin_existencefrom=null";
             }
             if (e.NewValues["isin_existenceuntil"] != null)
             {
-                str2 = str2 + ",isin_existenceuntil='" + SqlEscape(e.NewValues["isin_existenceuntil"].ToString().Trim()) + STR_Constant;
+                setClause = setClause + ",isin_existenceuntil='" + SqlEscape(e.NewValues["isin_existenceuntil"].ToString().Trim()) + Quote;
             }
             else
             {
-                str2 = str2 + ",isin_existenceuntil=null";
+                setClause = setClause + ",isin_existenceuntil=null";
             }
             if (e.NewValues["isin_facevalue"] != null)
             {
-                str2 = str2 + ",isin_facevalue='" + SqlEscape(e.NewValues["isin_facevalue"].ToString()) + STR_Constant;
+                setClause = setClause + ",isin_facevalue='" + SqlEscape(e.NewValues["isin_facevalue"].ToString()) + Quote;
             }
             else
             {
-                str2 = str2 + ",isin_facevalue=0";
+                setClause = setClause + ",isin_facevalue=0";
             }
             if (e.NewValues["isin_paidupvalue"] != null)
             {
-                str2 = str2 + ",isin_paidupvalue='" + SqlEscape(e.NewValues["isin_paidupvalue"].ToString()) + STR_Constant;
+                setClause = setClause + ",isin_paidupvalue='" + SqlEscape(e.NewValues["isin_paidupvalue"].ToString()) + Quote;
             }
             else
             {
-                str2 = str2 + ",isin_paidupvalue='0'";
+                setClause = setClause + ",isin_paidupvalue='0'";
             }
-            DataTable dt = new DataTable();
-            dt = oDBEngine.GetDataTable("master_isin", "ISIN_Number,isin_existenceuntil,ISIN_ISActive", "  isin_productid='" + SqlEscape(Request.QueryString["productid"].ToString()) + "' and isin_productseriesid='" + SqlEscape(Request.QueryString["seriesid"].ToString()) + "'", "ISIN_Id desc");
+            DataTable dt = oDBEngine.GetDataTable("master_isin", "ISIN_Number,isin_existenceuntil,ISIN_ISActive", "  isin_productid='" + SqlEscape(Request.QueryString["productid"].ToString()) + "' and isin_productseriesid='" + SqlEscape(Request.QueryString["seriesid"].ToString()) + "'", "ISIN_Id desc");
             if (dt.Rows.Count > 0)
             {
-                DataRow[] drow  = null;
-                drow = dt.Select("ISIN_ISActive='N'");
+                DataRow[] drow = dt.Select("ISIN_ISActive='N'");
                 
-                if (dt.Rows.Count == drow.GetLength(0) || System.Convert.ToString(e.NewValues["isin_isactive"])=="N")
+                if (dt.Rows.Count == drow.Length || System.Convert.ToString(e.NewValues["isin_isactive"])=="N")
                 {
                       if (e.NewValues["isin_isactive"] != null)
                       {
-                          str2 = str2 + ",isin_isactive='" + SqlEscape(e.NewValues["isin_isactive"].ToString()) + STR_Constant;
+                          setClause = setClause + ",isin_isactive='" + SqlEscape(e.NewValues["isin_isactive"].ToString()) + Quote;
                       }
                       else 
                       {
-                          str2 = str2 + ",isin_isactive=null";
+                          setClause = setClause + ",isin_isactive=null";
                       }
                 }
                 
-                oDBEngine.SetFieldValue("master_isin", str2, "isin_productid='" + SqlEscape(Request.QueryString["productid"].ToString()) + "' and isin_productseriesid='" + SqlEscape(Request.QueryString["seriesid"].ToString()) + "' and ISIN_Id='" + SqlEscape(e.Keys["ISIN_Id"]) + "'");
-                ((System.ComponentModel.CancelEventArgs)e).Cancel = true;
+                oDBEngine.SetFieldValue("master_isin", setClause, "isin_productid='" + SqlEscape(Request.QueryString["productid"].ToString()) + "' and isin_productseriesid='" + SqlEscape(Request.QueryString["seriesid"].ToString()) + "' and ISIN_Id='" + SqlEscape(e.Keys["ISIN_Id"]) + "'");
+                e.Cancel = true;
             }
 
             this.grdisindetails.CancelEdit();
@@ -222,8 +217,8 @@ public partial class management_isin_productdetails : System.Web.UI.Page,System.
         }
         else
         {
-            this.InternalId = "1";
-            ((System.ComponentModel.CancelEventArgs)e).Cancel = true;
+            this.InsertError = "1";
+            e.Cancel = true;
             this.grdisindetails.CancelEdit();
             this.binddata();
         }
@@ -232,9 +227,9 @@ public partial class management_isin_productdetails : System.Web.UI.Page,System.
     }
     protected void grdisindetails_CustomJSProperties(object sender, DevExpress.Web.ASPxGridView.ASPxGridViewClientJSPropertiesEventArgs e)
     {
-        if (InternalId == null)
+        if (InsertError == null)
             e.Properties["cpInsertError"] = "3";
-        else if (this.InternalId == "1")
+        else if (this.InsertError == "1")
         {
             e.Properties["cpInsertError"] = "From Date Can't Be Blank";
         }
