@@ -39,16 +39,16 @@ public partial class management_Fo_ExchProductsDetails : System.Web.UI.Page, Sys
         DataSet Ds = new DataSet();
         using (SqlConnection con = new SqlConnection(ConfigurationManager.AppSettings["DBConnectionDefault"]))
         {
-            SqlCommand cmd23 = new SqlCommand();
-            cmd23.Connection = con;
-            cmd23.CommandText = "Fetch_FoExchProductsDetails";
-            cmd23.Parameters.AddWithValue("@Module", "SelExchange");
-            cmd23.Parameters.AddWithValue("@ProductID", ProductID);
-            cmd23.CommandType = CommandType.StoredProcedure;
-            cmd23.CommandTimeout = 0;
-            SqlDataAdapter daapI = new SqlDataAdapter();
-            daapI.SelectCommand = cmd23;
-            daapI.Fill(Ds);
+            SqlCommand cmd = new SqlCommand();
+            cmd.Connection = con;
+            cmd.CommandText = "Fetch_FoExchProductsDetails";
+            cmd.Parameters.AddWithValue("@Module", "SelExchange");
+            cmd.Parameters.AddWithValue("@ProductID", ProductID);
+            cmd.CommandType = CommandType.StoredProcedure;
+            cmd.CommandTimeout = 0;
+            SqlDataAdapter da = new SqlDataAdapter();
+            da.SelectCommand = cmd;
+            da.Fill(Ds);
             this.ViewState["DatasetMain"] = Ds.Tables[0];
             this.ViewState["DatasetP"] = Ds.Tables[1];
             GridBind();
@@ -59,8 +59,8 @@ public partial class management_Fo_ExchProductsDetails : System.Web.UI.Page, Sys
     {
         if (this.ViewState["DatasetMain"] != null)
         {
-            DataTable DataSet = (DataTable)this.ViewState["DatasetMain"];
-            this.grdExchDetails.DataSource = DataSet;
+            DataTable dtMain = (DataTable)this.ViewState["DatasetMain"];
+            this.grdExchDetails.DataSource = dtMain;
             this.grdExchDetails.DataBind();
             if (Request.QueryString["Type"].ToString() == "FUTURE")
             {
@@ -102,7 +102,7 @@ public partial class management_Fo_ExchProductsDetails : System.Web.UI.Page, Sys
     protected void ASPxCallbackPanel1_Callback(object source, DevExpress.Web.ASPxClasses.CallbackEventArgsBase e)
     {
         DataTable FDP = (DataTable)this.ViewState["DatasetP"];
-        DataTable msltrd = (DataTable)this.ViewState["DatasetMain"];
+        DataTable dtMain = (DataTable)this.ViewState["DatasetMain"];
         string[] strSplitCommand = e.Parameter.Split(new Char[] { '~' });
         //EDit Button Click
         if (strSplitCommand[0] == "Edit")
@@ -187,10 +187,10 @@ public partial class management_Fo_ExchProductsDetails : System.Web.UI.Page, Sys
 
                 if (FDP.Rows.Count > 0)
                 {
-                    string[,] TickerDTnew = oDBEngine.GetFieldValue("Master_Equity", "Equity_TickerCode", "Equity_ExchSegmentID=" + msltrd.Rows[0]["Equity_ExchSegmentID"].ToString() + " and Equity_TickerCode='" + SqlEscape(txtTickerCode.Text.Trim()) + "'",1);
+                    string[,] TickerDTnew = oDBEngine.GetFieldValue("Master_Equity", "Equity_TickerCode", "Equity_ExchSegmentID=" + dtMain.Rows[0]["Equity_ExchSegmentID"].ToString() + " and Equity_TickerCode='" + SqlEscape(txtTickerCode.Text.Trim()) + "'",1);
                     if(TickerDTnew[0,0]=="n")
                     {
-                        oDBEngine.InsurtFieldValue("Master_Equity ", "Equity_ProductID,Equity_ExchSegmentID,Equity_EffectUntil,Equity_TickerSymbol,Equity_FOIdentifier,Equity_Series,Equity_StrikePrice,Equity_TradingLot,Equity_TradingUOM,Equity_DeliveryUOM,Equity_QuoteCurrencyID,Equity_PriceUnits,Equity_PriceUOM,Equity_PriceTick,Equity_TickerCode", "'" + SqlEscape(ProductID) + "'," + msltrd.Rows[0]["Equity_ExchSegmentID"].ToString() + ",'" + txtExpDate.Value + "','" + SqlEscape(txtTickerSysmbol.Text.Trim()) + "','" + FDP.Rows[0]["FOIdentifier"].ToString() + "','" + FDP.Rows[0]["Series"].ToString() + "','" + SqlEscape(strprice) + "','" + SqlEscape(tradlot) + "','Number','Number','1','1','Number','0.05','" + SqlEscape(txtTickerCode.Text.Trim()) + "'");
+                        oDBEngine.InsurtFieldValue("Master_Equity ", "Equity_ProductID,Equity_ExchSegmentID,Equity_EffectUntil,Equity_TickerSymbol,Equity_FOIdentifier,Equity_Series,Equity_StrikePrice,Equity_TradingLot,Equity_TradingUOM,Equity_DeliveryUOM,Equity_QuoteCurrencyID,Equity_PriceUnits,Equity_PriceUOM,Equity_PriceTick,Equity_TickerCode", "'" + SqlEscape(ProductID) + "'," + dtMain.Rows[0]["Equity_ExchSegmentID"].ToString() + ",'" + txtExpDate.Value + "','" + SqlEscape(txtTickerSysmbol.Text.Trim()) + "','" + FDP.Rows[0]["FOIdentifier"].ToString() + "','" + FDP.Rows[0]["Series"].ToString() + "','" + SqlEscape(strprice) + "','" + SqlEscape(tradlot) + "','Number','Number','1','1','Number','0.05','" + SqlEscape(txtTickerCode.Text.Trim()) + "'");
                         lblErrMsg.Text = "";
                         this.Procedure();
                         DataEx = "N";
@@ -233,7 +233,7 @@ public partial class management_Fo_ExchProductsDetails : System.Web.UI.Page, Sys
 
                 if (System.Convert.ToString(Session["OldTcode"]) != txtTickerCode.Text.Trim())
 			{
-                    string[,] TickerDTnew = oDBEngine.GetFieldValue("Master_Equity", "Equity_TickerCode", "Equity_ExchSegmentID=" + msltrd.Rows[0]["Equity_ExchSegmentID"].ToString() + " and Equity_TickerCode='" + SqlEscape(txtTickerCode.Text.Trim()) + "'",1);
+                    string[,] TickerDTnew = oDBEngine.GetFieldValue("Master_Equity", "Equity_TickerCode", "Equity_ExchSegmentID=" + dtMain.Rows[0]["Equity_ExchSegmentID"].ToString() + " and Equity_TickerCode='" + SqlEscape(txtTickerCode.Text.Trim()) + "'",1);
                      if(TickerDTnew[0,0]=="n")
                     {
                         oDBEngine.SetFieldValue("Master_Equity", "Equity_EffectUntil='" + txtExpDate.Value + "',Equity_StrikePrice='" + SqlEscape(txtStrikePrice.Text) + "',Equity_TradingLot='" + SqlEscape(tradlot) + "',Equity_TickerSymbol='" + SqlEscape(txtTickerSysmbol.Text.Trim()) + "',Equity_TickerCode='" + SqlEscape(txtTickerCode.Text.Trim()) + "'", "Equity_Seriesid='" + SqlEscape(strSplitCommand[1]) + "'");
