@@ -11,7 +11,6 @@ using System.IO;
 using System.Text;
 using System.Data;
 using System.Data.SqlClient;
-using ExportCSV.Classes;
 public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.SessionState.IRequiresSessionState
 {
     #region Variables
@@ -25,13 +24,7 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
     string UploadPath;
     String path = "";
 
-    string[] arrobj = new string[2];
-    string[] farr = new string[2];
-    string[] srrd = new string[4];
-    string[] yy1 = new string[4];
     DataTable dt1 = new DataTable();
-    string stringdate = "";
-    DataTable dt = new DataTable();
     DBEngine oDBEngine = new DBEngine(string.Empty);
 
 
@@ -54,7 +47,7 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
         try
         {
 
-            string sFileFullName = System.IO.Path.GetExtension(OFDSelectFile.FileName);
+            string sFileExtension = System.IO.Path.GetExtension(OFDSelectFile.FileName);
             string sPath = System.IO.Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
 
             string ssFileName = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
@@ -70,9 +63,6 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
 
             if (OFDSelectFile.HasFile)
             {
-                ClsSQLCSV oclssqlcsv = new ClsSQLCSV();
-                DBEngine opredphinx = new DBEngine(ConfigurationSettings.AppSettings["DBConnectionDefault"]);
-                
                 if (Session["userid"] != null)
                 {
                     ClearArray();
@@ -215,7 +205,6 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
             int cnt = 0;
             for (int i = 0; i < ds.Tables[1].Rows.Count; i++)
             {
-                cnt = cnt + 1 - 1;
                 if (cnt >= 10)
                 {
                     str = str + "</tr>";
@@ -294,7 +283,6 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
             int cnt = 0;
             for (int j = 0; j < ds.Tables[3].Rows.Count; j++)
             {
-                cnt = cnt + 1 - 1;
                 if (cnt >= 10)
                 {
                     str1 = str1 + "</tr>";
@@ -343,8 +331,6 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
     public void ImportBSEScrip()
     {
 
-        string test1 = System.IO.Path.GetFullPath(ConfigurationManager.AppSettings["SaveCSVsql"].ToString() + "BSECDXscrip.csv");
-
         string sqlfilepath = System.IO.Path.GetFullPath(ConfigurationManager.AppSettings["SaveCSVsql"].ToString() + "BSECDXscrip.csv");
         scriptxt = new FileInfo(sqlfilepath);
         ClearArray();
@@ -372,8 +358,6 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
             }
 
         }
-
-        string test = System.IO.Path.GetFullPath(ConfigurationManager.AppSettings["SaveCSVsql"].ToString() + "BSECDXscrip.csv");
 
     }
     public void BulkImportPID(string strtickercode,string strSymbol, string strType, string strExpiry, string strSeries, string strStrikePrice)

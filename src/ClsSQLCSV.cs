@@ -1,6 +1,0 @@
-namespace ExportCSV.Classes
-{
-    public class ClsSQLCSV
-    {
-    }
-}
