@@ -24,7 +24,7 @@ public partial class management_ConvertToLocalCurrency : System.Web.UI.Page
 
         this.Page.ClientScript.RegisterStartupScript(this.GetType(), "heightL", "<script>height();</script>");
         oDBEngine = new DBEngine(strCon);
-        CurrentDateTime = Convert.ToDateTime(oDBEngine.GetDate()).ToString("yyyy-MM-dd");
+        CurrentDateTime = oDBEngine.GetDate().ToString("yyyy-MM-dd");
         oDBEngine = null;
         if (!IsPostBack)
         {
@@ -43,7 +43,7 @@ public partial class management_ConvertToLocalCurrency : System.Web.UI.Page
     {
         string[] fieldNameArr = new string[7] { "Company", "SegmentID", "DateFrom", "DateTo", "FinYear", "User", "GenrationType" };
         string[] fieldTypeArr = new string[7] { "V", "I", "D", "D", "V", "I", "C" };
-        string[] fieldValueArr = new string[7] { Session["LastCompany"].ToString(), "" + Session["UserSegID"].ToString() + "", "" + DtFrom.Date + "", "" + DtTo.Date + "", "" + Session["LastFinYear"].ToString() + "", "" + Session["UserID"].ToString() + "", "" + ForGenOrDel.SelectedItem.Value + "" };
+        string[] fieldValueArr = new string[7] { Session["LastCompany"].ToString(), Session["UserSegID"].ToString(), DtFrom.Date.ToString(), DtTo.Date.ToString(), Session["LastFinYear"].ToString(), Session["UserID"].ToString(), ForGenOrDel.SelectedItem.Value };
         DataSet DT = SQLProcedures.SelectProcedureArrDS("Convert_To_Local_Currency", fieldNameArr, fieldTypeArr, fieldValueArr);
         if (fieldValueArr[6] == "G")
         {
