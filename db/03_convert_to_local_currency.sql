@@ -1,4 +1,4 @@
--- J1: the day's name, and the conversion of foreign-currency journal-voucher lines to local currency.
+-- The day's name, and the conversion of foreign-currency journal-voucher lines to local currency.
 create function udf_DayOfWeek(d timestamp) returns text language sql immutable as $$ select trim(to_char(d, 'Day')) $$;
 
 -- G converts the range's lines (currency 2 or none, voucher U-Z) at their date's FX rate from currency 2; D undoes it.

@@ -1,4 +1,4 @@
--- J2: adds (Action Insert) or updates (Action Edit) an FX margin rate; the page calls these two actions.
+-- Adds (Action Insert) or updates (Action Edit) an FX margin rate; the page calls these two actions.
 create function InsertFetchUpDel_FXCoversionMarginRate(action text,
     insert_ratedate timestamp, insert_fromcurrency int, insert_tocurrency int, insert_createuser int, insert_createdatetime timestamp, insert_rate numeric,
     update_ratedate timestamp, update_fromcurrency int, update_tocurrency int, update_modifyuser int, update_modifydatetime timestamp, update_rate numeric,

@@ -1,4 +1,4 @@
--- J3: a product's contract series (table 0) and the product's FOIdentifier and Series (table 1).
+-- A product's contract series (table 0) and the product's FOIdentifier and Series (table 1).
 create function Fetch_FoExchProductsDetails(module text, productid int) returns setof refcursor language plpgsql as $$
 declare series refcursor := 'series'; product refcursor := 'product';
 begin

@@ -1,4 +1,4 @@
--- J5: trade import. Every file kind is read in one CSV layout (README): a header line, then
+-- Trade import. Every file kind is read in one CSV layout (README): a header line, then
 -- TradeDate,SettlementNo,SettlementType,ClientCode,TerminalID,TickerCode,Symbol,InstrumentType,Expiry,Series,StrikePrice,BuySell,Quantity,Price
 create function day_trades(d timestamp, segment int, company text) returns setof Trans_ExchangeTrades language sql as $$
     select * from Trans_ExchangeTrades t where t.ExchangeTrades_TradeDate = d and t.ExchangeTrades_Segment = segment and t.ExchangeTrades_CompanyID = company $$;
